@@ -1,0 +1,200 @@
+using IfxEdit.Common.FolderBrowser;
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+
+namespace IfxEdit.Ifx
+{
+    /// <summary>
+    /// Interaction logic for IfxSelectDatFileDialog.xaml
+    /// </summary>
+    public partial class IfxSelectDatFileDialog : Window
+    {
+
+        #region Properties
+
+        /// <summary>
+        /// The combo box is bound to this exact collection instance in the constructor, so its
+        /// contents are cleared and refilled rather than the collection being replaced.
+        /// </summary>
+        private ObservableCollection<string> listgroup = new ObservableCollection<string>();
+
+        public ObservableCollection<string> ListGroup { get => listgroup; set => listgroup = value; }
+
+        #endregion Properties
+
+        #region Constructors
+
+        public IfxSelectDatFileDialog()
+        {
+            InitializeComponent();
+            // The combo box keeps this instance. A new collection assigned to ListGroup later
+            // would not reach it.
+            ui_cbx_smodeltypegroup.ItemsSource = ListGroup;
+        }
+
+        #endregion Constructors
+
+        #region Methods
+
+        public void OpenDatFile()
+        {
+            var openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
+            openFileDialog1.Filter = "IFX DatFile" + "|*.dat";
+            openFileDialog1.InitialDirectory = MainWindow.MainCatalog.DataDir;
+            if (openFileDialog1.ShowDialog() == true)
+            {
+                // File names are appended straight onto DataDir elsewhere, so DataDir ends in a
+                // separator. A trailing backslash is added here so the prefix test compares like
+                // with like. Files in subfolders of DataDir also pass this test.
+                string filepath = System.IO.Path.GetDirectoryName(openFileDialog1.FileName) + @"\";
+                if (!filepath.StartsWith(MainWindow.MainCatalog.DataDir, System.StringComparison.InvariantCultureIgnoreCase))
+                {
+                    MessageBox.Show("You should only select a DatFile from the folder: " + MainWindow.MainCatalog.DataDir);
+                    return;
+                }
+                // The window's own Name holds the file name without extension. The duplicate check
+                // below uses ==, so it is case-sensitive.
+                this.Name = System.IO.Path.GetFileNameWithoutExtension(openFileDialog1.FileName);
+                foreach (IfxDatFile df in MainWindow.CurrentCatalog.DatFiles)
+                {
+                    if (Name == df.Name)
+                    {
+                        MessageBox.Show("The selected DatFile: " + this.Name + " is already in the catalog!");
+                        return;
+                    }
+                }
+                IfxModelType im;
+                // The first line holding any type marker decides the type. Within one line the
+                // order is SCREW, WASHER, NUT, PIN, INSERT.
+                im = GetModelTypeFromFile(openFileDialog1.FileName);
+                if(im == IfxModelType.UNKNOWN)
+                {
+                    MessageBox.Show("The model type cannot be determined!");
+                    return;
+                }
+                ui_tbx_modeltype.Text = im.ToString();
+                BuildGroupListSelection(im);
+                // Preselects the first group so Accept has a group to use.
+                ui_cbx_smodeltypegroup.SelectedIndex = 0;
+                ui_txt_file.Text = System.IO.Path.GetFileName(openFileDialog1.FileName);
+            }
+        }
+
+        private void AddSelectedDatfile()
+        {
+            // Replace removes every ".dat" in the text, not only the extension, and is
+            // case-sensitive. Empty text means no file was chosen.
+            string filename = ui_txt_file.Text.Replace(".dat", "");
+            if (filename.Length < 1)
+            {
+                MessageBox.Show("Select a DatFile.");
+                return;
+            }
+            string ext = filename + ".dat";
+            string ifullname = MainWindow.MainCatalog.DataDir + ext;
+            if(!File.Exists(ifullname))
+            {
+                MessageBox.Show("Missing  DatFile : " + ifullname);
+                return;
+            }
+
+            string group = ui_cbx_smodeltypegroup.SelectedItem as string;
+            IfxDatFileGroup dfg = MainWindow.CurrentCatalog.GetDatFileGroup(group);
+            MainWindow.CurrentCatalog.DatFiles.Add(new IfxDatFile(ifullname, dfg));
+            // The catalog is saved on every single add.
+            MainWindow.CurrentCatalog.Save();
+        }
+
+        /// <summary>
+        /// Reads the file line by line and returns as soon as a marker is found. Returns UNKNOWN
+        /// when no line has one. Errors opening or reading the file are not caught here.
+        /// </summary>
+        private IfxModelType GetModelTypeFromFile(string ifullname)
+        {
+            IfxModelType result = IfxModelType.UNKNOWN;
+            string line = "";
+            using (StreamReader sr = new StreamReader(ifullname))
+            {
+                while ((line = sr.ReadLine()) != null)
+                {
+                    if (line.Contains("SCREWTYPE")) return IfxModelType.SCREW;
+                    if (line.Contains("WASHERTYPE")) return IfxModelType.WASHER;
+                    if (line.Contains("NUTTYPE")) return IfxModelType.NUT;
+                    if (line.Contains("PINTYPE")) return IfxModelType.PIN;
+                    if (line.Contains("INSERTTYPE")) return IfxModelType.INSERT;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Fills the group list with the ModelGroupLine of every group of the given type. UNKNOWN
+        /// has no case, so it leaves the list empty.
+        /// </summary>
+        private void BuildGroupListSelection(IfxModelType imodeltype)
+        {
+            IfxCatalog cat = MainWindow.CurrentCatalog;
+            ListGroup.Clear();
+            switch (imodeltype)
+            {
+                case IfxModelType.SCREW:
+                    foreach (IfxDatFileGroup df in cat.ScrewGroups)
+                    {
+                        ListGroup.Add(df.ModelGroupLine);
+                    }
+                    break;
+                case IfxModelType.WASHER:
+                    foreach (IfxDatFileGroup df in cat.WasherGroups)
+                    {
+                        ListGroup.Add(df.ModelGroupLine);
+                    }
+                    break;
+                case IfxModelType.NUT:
+                    foreach (IfxDatFileGroup df in cat.NutGroups)
+                    {
+                        ListGroup.Add(df.ModelGroupLine);
+                    }
+                    break;
+                case IfxModelType.INSERT:
+                    foreach (IfxDatFileGroup df in cat.InsertGroups)
+                    {
+                        ListGroup.Add(df.ModelGroupLine);
+                    }
+                    break;
+                case IfxModelType.PIN:
+                    foreach (IfxDatFileGroup df in cat.PinGroups)
+                    {
+                        ListGroup.Add(df.ModelGroupLine);
+                    }
+                    break;
+            }
+        }
+        #endregion Methods
+
+        #region Event handler
+
+        private void ui_btn_file_open_Click(object sender, RoutedEventArgs e)
+        {
+            OpenDatFile();
+        }
+
+        private void ui_btn_cancel_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
+
+        private void ui_btn_accept_Click(object sender, RoutedEventArgs e)
+        {
+            AddSelectedDatfile();
+            DialogResult = true;
+        }
+
+        #endregion Event handler
+
+    }
+}
