@@ -1,4 +1,3 @@
-using IfxEdit.Common.FolderBrowser;
 using System;
 using System.Collections.Generic;
 using System.Linq;

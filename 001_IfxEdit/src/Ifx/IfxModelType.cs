@@ -1,4 +1,3 @@
-using IfxEdit.Common.FolderBrowser;
 using System.Windows;
 using System.Windows.Interop;
 

@@ -1,4 +1,3 @@
-using IfxEdit.Common.FolderBrowser;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,4 +1,3 @@
-using IfxEdit.Common.FolderBrowser;
 using System;
 using System.Linq;
 using System.Windows;
