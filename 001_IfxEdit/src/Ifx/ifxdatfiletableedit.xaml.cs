@@ -134,44 +134,51 @@ namespace IfxEdit.Ifx
             if (openFileDialog.ShowDialog() == true)
             {
                 ui_txt_file1.Text = openFileDialog.FileName;
-                // Clear, not reassign, so the combo column keeps the same collection instance.
-                FamColumns.Clear();
-                FamTab.ReadFamTabFile(openFileDialog.FileName);
-                foreach (DataColumn col in FamTab.FamTabTable.Columns)
-                {
-                    FamColumns.Add(col.ColumnName);
-                }
+                LoadFamTabFile(openFileDialog.FileName);
+            }
+        }
 
-                //Add AutoStrings::-------------------------
-                string modeltype = DatFile.DatFileProperties.Model;
-                if (modeltype == "screw")
-                {
-                    Console.WriteLine("Add AutoStrings");
-                    if (DatFile.DatFileProperties.PUnit == "MM")
-                    {
-                        FamColumns.Add("AutoString\nM<DN>");
-                        FamColumns.Add("AutoString\nM<DN>x<P>");
-                    }   
-                }
-
-                //Add AutoPitch-Column::-------------------------
-                Console.WriteLine("Check for Autopitch: " + modeltype);
-                if ((modeltype == "screw")||(modeltype == "nut")||(modeltype == "insert"))
-                {
-                    Console.WriteLine("Add Autopitch");
-                    if (DatFile.DatFileProperties.PUnit == "MM")
-                        FamColumns.Add("AutoPitch\nMetricStd");
-                    else
-                        FamColumns.Add("AutoPitch\nInchUnc");
-                }
-                ui_dgr_famtable.ItemsSource = FamTab.FamTabTable.DefaultView;
-                Console.WriteLine("OpenFamTabFile Ready");
-
-                //PreselectMapTable---------------
-                PreselectMapTable();
-
+        /// <summary>
+        /// Loads a family table file into the family grid and the mapping choices. Open and View both
+        /// come here.
+        /// </summary>
+        private void LoadFamTabFile(string ifullfilename)
+        {
+            // Clear, not reassign, so the combo column keeps the same collection instance.
+            FamColumns.Clear();
+            FamTab.ReadFamTabFile(ifullfilename);
+            foreach (DataColumn col in FamTab.FamTabTable.Columns)
+            {
+                FamColumns.Add(col.ColumnName);
             }
 
+            //Add AutoStrings::-------------------------
+            string modeltype = DatFile.DatFileProperties.Model;
+            if (modeltype == "screw")
+            {
+                Console.WriteLine("Add AutoStrings");
+                if (DatFile.DatFileProperties.PUnit == "MM")
+                {
+                    FamColumns.Add("AutoString\nM<DN>");
+                    FamColumns.Add("AutoString\nM<DN>x<P>");
+                }   
+            }
+
+            //Add AutoPitch-Column::-------------------------
+            Console.WriteLine("Check for Autopitch: " + modeltype);
+            if ((modeltype == "screw")||(modeltype == "nut")||(modeltype == "insert"))
+            {
+                Console.WriteLine("Add Autopitch");
+                if (DatFile.DatFileProperties.PUnit == "MM")
+                    FamColumns.Add("AutoPitch\nMetricStd");
+                else
+                    FamColumns.Add("AutoPitch\nInchUnc");
+            }
+            ui_dgr_famtable.ItemsSource = FamTab.FamTabTable.DefaultView;
+            Console.WriteLine("OpenFamTabFile Ready");
+
+            //PreselectMapTable---------------
+            PreselectMapTable();
         }
 
         private void PreselectMapTable()
@@ -510,7 +517,7 @@ namespace IfxEdit.Ifx
 
         private void ui_btn_file1_view_Click(object sender, RoutedEventArgs e)
         {
-      
+            LoadFamTabFile(ui_txt_file1.Text);
         }
 
         /// <summary>
