@@ -5,8 +5,7 @@ using System.Windows.Controls.Primitives;
 using GTUI.Messages;
 using GTUI.i18n;
 using GTUI.ViewModel;
-using GT_Material_Browser.ViewModel.Base;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace GTUI.UI
 {

@@ -8,9 +8,8 @@ using GTUI.Messages;
 using GTUI.Navigation;
 using GTUI.Themes;
 
-using GT_Material_Browser.ViewModel.Base;
 
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 #endregion ***Using***
 

@@ -6,12 +6,11 @@ using System.Diagnostics;
 using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.IconPacks;
 
-using GT_Material_Browser.ViewModel.Base;
 
 using GTUI.Messages;
 using GTUI.Themes;
 
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 #endregion ***Using***
 

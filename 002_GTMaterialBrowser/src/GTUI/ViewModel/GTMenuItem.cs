@@ -4,7 +4,7 @@ using GTUI;
 using GTUI.i18n;
 using GTUI.Messages;
 using GTUI.ViewModel;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace GTUI.ViewModel
 {

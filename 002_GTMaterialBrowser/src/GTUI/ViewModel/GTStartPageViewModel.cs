@@ -7,7 +7,7 @@ using GT_Material_Browser.ViewModel;
 using GTUI.i18n;
 using GTUI.Messages;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

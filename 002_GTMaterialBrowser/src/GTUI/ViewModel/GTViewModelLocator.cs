@@ -1,7 +1,7 @@
 using GTUI.UI;
 using GTUI.ViewModel;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using MahApps.Metro.Controls.Dialogs;
 
 namespace GTUI.ViewModel

@@ -16,7 +16,8 @@ namespace GT_Material_Browser.Enum
     {
         None,
         Partly,
-        All
+        All,
+        Exists
     }
 
     public enum GTReferenceType

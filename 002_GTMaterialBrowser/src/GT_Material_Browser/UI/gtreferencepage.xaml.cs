@@ -6,7 +6,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using GT_Material_Browser.Daten;
 using GTUI.ViewModel;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using DataFormats = System.Windows.DataFormats;
 using TextBox = System.Windows.Controls.TextBox;
 
@@ -119,8 +119,8 @@ namespace GT_Material_Browser.UI
 
       path.Text = droppedFilePath;
       _model.OrdnerClickCommandText = droppedFilePath;
-      // Unlike the other boxes, a drop here also triggers the refresh; pressing Return only sets
-      // the text.
+      // Unlike the other boxes, a drop here also triggers the refresh, as Return does through the
+      // box's key binding to PathUpdateCommand.
       _model.Path_Update();
     }
 
