@@ -86,7 +86,7 @@ namespace IfxEdit.Ifx
 
         private void BuildFormsData(List<string> ihead, List<string> itable)
         {
-            Dat_TypeLine = ihead.FirstOrDefault() ?? "";
+            Dat_TypeLine = ihead.FirstOrDefault(l => l.StartsWith(DatFileProperties.ModelType)) ?? "";
             SetLines(DocumentHead, ihead);
             if (itable.Count > 0)
                 DatFileTable.ExtractTableFromLines(itable);
