@@ -57,7 +57,7 @@ namespace IfxEdit.Ifx
             DocumentHead = new FlowDocument();
             SetLines(Document, lines);
             SplitSections(lines, out List<string> head, out List<string> table);
-            DatFileProperties = new IfxDatFileProperties(head, DatFileGroup.ModelType);
+            DatFileProperties = new IfxDatFileProperties(head, GetModelTypeFromLines(head, DatFileGroup.ModelType));
             BuildFormsData(head, table);
         }
 
@@ -67,7 +67,7 @@ namespace IfxEdit.Ifx
         public void BuildFormsDataFromDocument()
         {
             SplitSections(GetLines(Document), out List<string> head, out List<string> table);
-            DatFileProperties.ExtractPropertiesFromLines(head, DatFileGroup.ModelType);
+            DatFileProperties.ExtractPropertiesFromLines(head, GetModelTypeFromLines(head, DatFileGroup.ModelType));
             BuildFormsData(head, table);
         }
 
@@ -82,6 +82,23 @@ namespace IfxEdit.Ifx
         public void SaveDatFile()
         {
             File.WriteAllLines(FullFileName, GetLines(Document), Encoding.Default);
+        }
+
+        /// <summary>
+        /// The first line holding any type marker decides the type. Within one line the order is
+        /// SCREW, WASHER, NUT, PIN, INSERT. Returns idefault when no line has one.
+        /// </summary>
+        public static IfxModelType GetModelTypeFromLines(IEnumerable<string> ilines, IfxModelType idefault)
+        {
+            foreach (string line in ilines)
+            {
+                if (line.Contains("SCREWTYPE")) return IfxModelType.SCREW;
+                if (line.Contains("WASHERTYPE")) return IfxModelType.WASHER;
+                if (line.Contains("NUTTYPE")) return IfxModelType.NUT;
+                if (line.Contains("PINTYPE")) return IfxModelType.PIN;
+                if (line.Contains("INSERTTYPE")) return IfxModelType.INSERT;
+            }
+            return idefault;
         }
 
         private void BuildFormsData(List<string> ihead, List<string> itable)

@@ -115,20 +115,7 @@ namespace IfxEdit.Ifx
         /// </summary>
         private IfxModelType GetModelTypeFromFile(string ifullname)
         {
-            IfxModelType result = IfxModelType.UNKNOWN;
-            string line = "";
-            using (StreamReader sr = new StreamReader(ifullname))
-            {
-                while ((line = sr.ReadLine()) != null)
-                {
-                    if (line.Contains("SCREWTYPE")) return IfxModelType.SCREW;
-                    if (line.Contains("WASHERTYPE")) return IfxModelType.WASHER;
-                    if (line.Contains("NUTTYPE")) return IfxModelType.NUT;
-                    if (line.Contains("PINTYPE")) return IfxModelType.PIN;
-                    if (line.Contains("INSERTTYPE")) return IfxModelType.INSERT;
-                }
-            }
-            return result;
+            return IfxDatFile.GetModelTypeFromLines(File.ReadLines(ifullname), IfxModelType.UNKNOWN);
         }
 
         /// <summary>
