@@ -63,6 +63,14 @@ namespace GT_Material_Browser.Tests
             p.ForceSetValueWithChange("1");
             Assert.True(p.Changed);
 
+            var unset = new GTParameter("U");
+            unset.Value = "";
+            Assert.Null(unset.Value);
+            Assert.False(unset.Changed);
+            unset.ForceSetValueWithChange("");
+            Assert.Equal("", unset.Value);
+            Assert.True(unset.Changed);
+
             var q = new GTParameter("Q") { Value = "2", Unset = "Red" };
             Assert.True(q.Changed);
             Assert.False(q.NotRed);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -15,6 +16,8 @@ namespace GTUI.UI
     /// </summary>
     public partial class GTMainWindow
     {
+        private readonly Dictionary<string, object> pages = new Dictionary<string, object>();
+
         public GTMainWindow()
         {
             InitializeComponent();
@@ -37,11 +40,15 @@ namespace GTUI.UI
 
         /// <summary>
         /// The destinations are relative to the application's root; the menu item goes along as
-        /// extra data.
+        /// extra data. Each destination's page is created once and shown again on later clicks,
+        /// since the pages subscribe to the shared view models and never let go.
         /// </summary>
         private void Navigate(GTMenuItem item)
         {
-            MainFrame.Navigate(new Uri("/" + item.NavigationDestination.OriginalString, UriKind.Relative), item);
+            var destination = item.NavigationDestination.OriginalString;
+            if (!pages.TryGetValue(destination, out var page))
+                pages[destination] = page = Application.LoadComponent(new Uri("/" + destination, UriKind.Relative));
+            MainFrame.Navigate(page, item);
         }
 
         private void Navigation_Click(object sender, RoutedEventArgs e)

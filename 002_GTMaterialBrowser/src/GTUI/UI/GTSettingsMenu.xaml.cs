@@ -69,6 +69,7 @@ namespace GTUI.UI
                 // The message is sent only after a successful switch, so that menu items re-read
                 // their translated text.
                 GTLangUtil.SwitchLanguage(((MenuItem) e.OriginalSource).Name);
+                SetLangStates(((MenuItem) e.OriginalSource).Name);
                 WeakReferenceMessenger.Default.Send(new GTLangChangedMessage());
             }
             catch

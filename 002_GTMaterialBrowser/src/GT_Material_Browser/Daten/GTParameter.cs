@@ -74,6 +74,10 @@ namespace GT_Material_Browser.Daten
             get => _value;
             set
             {
+                // Empty text on a parameter the file lacks creates nothing; only Create parameter
+                // does that, through ForceSetValueWithChange.
+                if (_value == null && value == "")
+                    return;
                 if (SetProperty(ref _value, value))
                     Changed = true;
             }
