@@ -61,7 +61,7 @@ namespace IfxEdit
                     parameters.Add("version", version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString());
 
                     // The id and the four-part assembly version are sent in the query string.
-                    var response = client.DownloadData("http://updates.example/ifxEditorUpdate.php?id=" + id + "&version=" + version.Major + "." + version.Minor + "." + version.Build + "." + version.Revision);
+                    var response = client.DownloadData("https://updates.example/ifxEditorUpdate.php?id=" + id + "&version=" + version.Major + "." + version.Minor + "." + version.Build + "." + version.Revision);
 
                     var version_string = System.Text.Encoding.UTF8.GetString(response);
 

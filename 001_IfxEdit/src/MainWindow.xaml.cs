@@ -157,9 +157,10 @@ namespace IfxEdit
         private void RefreshAll()
         {
             if (MainCatalog == null) return;
+            // The text is emptied before the reload, which then shows the first DAT file again.
+            ui_rtx_datfiletext.Document = new FlowDocument();
             // Reloads from the same main-catalog file as the last load.
             InitWithCatalogfile(MainCatalog.CurrentiIfxMainCatalogFile);
-            ui_rtx_datfiletext.Document = new FlowDocument();
         }
 
         private void ui_btn_datfile_save_Click(object sender, RoutedEventArgs e)
@@ -254,7 +255,7 @@ namespace IfxEdit
             else
             {
                 ui_rtx_datfiletext.Document = new FlowDocument();
-                ui_tab_datform.Content = "";
+                ui_tab_datform.Content = null;
             }
             // The catalog is saved before the delete prompt, so answering No still keeps the file
             // out of the catalog.
@@ -287,6 +288,7 @@ namespace IfxEdit
             proc.StartInfo.Arguments = "\"" + path + "\"";
             proc.StartInfo.FileName = "explorer.exe";
             proc.Start();
+            proc.Dispose();
         }
 
         private void OpenFileWithNotepad(string fullpath)
@@ -300,6 +302,7 @@ namespace IfxEdit
             proc.StartInfo.Arguments = "\"" + fullpath + "\"";
             proc.StartInfo.FileName = "notepad.exe";
             proc.Start();
+            proc.Dispose();
         }
 
         // Hyperlink klicken

@@ -186,9 +186,9 @@ namespace IfxEdit.Creo
             }
             for (int i = 1; i < ColumnHeaders.Count; i++)
             {
-                // The description line needs at least as many values as the key line, or clines[i
-                // - 1] throws.
-                ColumnHeaders[i].AddColumnLine(clines[i - 1]);
+                // A key without a value in the description line keeps only its key line.
+                if (i - 1 < clines.Count)
+                    ColumnHeaders[i].AddColumnLine(clines[i - 1]);
             }
         }
 
@@ -214,9 +214,8 @@ namespace IfxEdit.Creo
                 Console.WriteLine("l4:" + line_w);
                 line_w = line_w.Replace("\"", "");
                 Console.WriteLine("l5:" + line_w);
-                // A row split into more fields than the table has columns makes Rows.Add throw.
-                // Missing fields are left empty.
-                FamTabTable.Rows.Add(line_w.Split('\t'));
+                // Fields beyond the table's columns are dropped. Missing fields are left empty.
+                FamTabTable.Rows.Add(line_w.Split('\t').Take(FamTabTable.Columns.Count).ToArray());
             }
         }
 

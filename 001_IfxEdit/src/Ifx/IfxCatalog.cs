@@ -24,6 +24,7 @@ namespace IfxEdit.Ifx
         public string FullFileName { get => fullfilename; set => fullfilename = value; }
 
         private string datadir = "";
+        public string DataDir { get => datadir; }
 
         private ObservableCollection<IfxDatFile> datfiles = new ObservableCollection<IfxDatFile>();
         public ObservableCollection<IfxDatFile> DatFiles { get => datfiles; set => datfiles = value; }

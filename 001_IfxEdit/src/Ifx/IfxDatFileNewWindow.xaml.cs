@@ -240,7 +240,7 @@ namespace IfxEdit.Ifx
             }
             newfilename = newfilename + ".dat";
             // DataDir is joined by plain concatenation, so it has to end with a path separator.
-            string newfullfilename = MainWindow.MainCatalog.DataDir + newfilename;
+            string newfullfilename = IfxCatalog.DataDir + newfilename;
             if (File.Exists(newfullfilename))
             {
                 MessageBox.Show("A dat file with the name - " + newfilename + " - already exists!");

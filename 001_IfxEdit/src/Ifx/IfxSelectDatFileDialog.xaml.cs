@@ -48,22 +48,23 @@ namespace IfxEdit.Ifx
             if (openFileDialog1.ShowDialog() == true)
             {
                 // File names are appended straight onto DataDir elsewhere, so DataDir ends in a
-                // separator. A trailing backslash is added here so the prefix test compares like
-                // with like. Files in subfolders of DataDir also pass this test.
+                // separator. A trailing backslash is added here so the test compares like with
+                // like. Files in subfolders of DataDir do not pass, as the catalog names files
+                // directly in DataDir.
                 string filepath = System.IO.Path.GetDirectoryName(openFileDialog1.FileName) + @"\";
-                if (!filepath.StartsWith(MainWindow.MainCatalog.DataDir, System.StringComparison.InvariantCultureIgnoreCase))
+                if (!filepath.Equals(MainWindow.MainCatalog.DataDir, System.StringComparison.InvariantCultureIgnoreCase))
                 {
                     MessageBox.Show("You should only select a DatFile from the folder: " + MainWindow.MainCatalog.DataDir);
                     return;
                 }
-                // The window's own Name holds the file name without extension. The duplicate check
-                // below uses ==, so it is case-sensitive.
-                this.Name = System.IO.Path.GetFileNameWithoutExtension(openFileDialog1.FileName);
+                // The file name without extension. The duplicate check below uses ==, so it is
+                // case-sensitive.
+                string name = System.IO.Path.GetFileNameWithoutExtension(openFileDialog1.FileName);
                 foreach (IfxDatFile df in MainWindow.CurrentCatalog.DatFiles)
                 {
-                    if (Name == df.Name)
+                    if (name == df.Name)
                     {
-                        MessageBox.Show("The selected DatFile: " + this.Name + " is already in the catalog!");
+                        MessageBox.Show("The selected DatFile: " + name + " is already in the catalog!");
                         return;
                     }
                 }
@@ -84,22 +85,22 @@ namespace IfxEdit.Ifx
             }
         }
 
-        private void AddSelectedDatfile()
+        private bool AddSelectedDatfile()
         {
-            // Replace removes every ".dat" in the text, not only the extension, and is
-            // case-sensitive. Empty text means no file was chosen.
-            string filename = ui_txt_file.Text.Replace(".dat", "");
+            // The extension is removed in any case, as the open filter matches it. Empty text
+            // means no file was chosen.
+            string filename = System.IO.Path.GetFileNameWithoutExtension(ui_txt_file.Text);
             if (filename.Length < 1)
             {
                 MessageBox.Show("Select a DatFile.");
-                return;
+                return false;
             }
             string ext = filename + ".dat";
             string ifullname = MainWindow.MainCatalog.DataDir + ext;
             if(!File.Exists(ifullname))
             {
                 MessageBox.Show("Missing  DatFile : " + ifullname);
-                return;
+                return false;
             }
 
             string group = ui_cbx_smodeltypegroup.SelectedItem as string;
@@ -107,6 +108,7 @@ namespace IfxEdit.Ifx
             MainWindow.CurrentCatalog.DatFiles.Add(new IfxDatFile(ifullname, dfg));
             // The catalog is saved on every single add.
             MainWindow.CurrentCatalog.Save();
+            return true;
         }
 
         /// <summary>
@@ -176,8 +178,9 @@ namespace IfxEdit.Ifx
 
         private void ui_btn_accept_Click(object sender, RoutedEventArgs e)
         {
-            AddSelectedDatfile();
-            DialogResult = true;
+            // The dialog stays open when nothing was added.
+            if (AddSelectedDatfile())
+                DialogResult = true;
         }
 
         #endregion Event handler

@@ -82,8 +82,8 @@ namespace IfxEdit.Ifx
             ListValues.Add("DIN74 A");
             ListValues.Add("DIN74 F");
             ListValues.Add("DIN974-1 R1");
-            ListValues.Add("DIN974-1 R1");
             ListValues.Add("DIN974-1 R2");
+            ListValues.Add("DIN974-1 R3");
             ListValues.Add("DIN974-1 R4");
             ListValues.Add("DIN974-1 R5");
             ListValues.Add("DIN974-1 R6");

@@ -444,9 +444,9 @@ namespace IfxEdit.Ifx
         {
             List<string> line = new List<string>();
             string mappingfilename = DatFile.FullFileName;
-            // Every ".dat" in the full path becomes ".mapp", for example "m6.dat" becomes
+            // The extension of the file name becomes ".mapp", for example "m6.dat" becomes
             // "m6.mapp".
-            mappingfilename = mappingfilename.Replace(".dat", ".mapp");
+            mappingfilename = Path.ChangeExtension(mappingfilename, ".mapp");
 
             foreach (ColumnMapping cm in ColumnsMapping)
             {
@@ -471,7 +471,7 @@ namespace IfxEdit.Ifx
         {
 
             string mappingfilename = DatFile.FullFileName;
-            mappingfilename = mappingfilename.Replace(".dat", ".mapp");
+            mappingfilename = Path.ChangeExtension(mappingfilename, ".mapp");
 
             if (!File.Exists(mappingfilename))
             {
