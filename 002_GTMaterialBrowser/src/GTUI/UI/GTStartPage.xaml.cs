@@ -5,6 +5,8 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Media;
+using System.Security;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -79,7 +81,8 @@ namespace GTUI.UI
             if (sp.OBS_parameter.Any(x => x.Selected))
                 AddNewColumns();
 
-            for (var i = 0; i < DG.Columns.Count; i++)
+            // Backwards, so a removal does not move the next column onto the index just checked.
+            for (var i = DG.Columns.Count - 1; i >= 0; i--)
                 try
                 {
                     // Column headers store each underscore doubled (WPF treats a single "_" as an
@@ -163,18 +166,19 @@ namespace GTUI.UI
             };
 
             // The template is built as XAML text so the parameter name can be put into the indexer
-            // path Parameter[name].Value. A name with characters that are special in XML or in
-            // binding paths would make the parse or the binding fail.
+            // path Parameter[name].Value. The name is escaped for XML and for the binding markup,
+            // so it cannot end the binding or add markup; characters that are special in binding
+            // paths still make the binding fail.
             var cellTemplate =
                 XamlReader.Load(
                     XmlReader.Create(new StringReader(
-                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <ComboBox ContextMenu=\"{{DynamicResource CellContextMenu}}\"\r\n                            Text=\"{{Binding Parameter[{parameterName}].Value}}\" IsEditable=\"False\" IsDropDownOpen=\"True\">\r\n                            <ComboBox.Items>\r\n                               <ComboBoxItem Content=\"YES\"/>\r\n                               <ComboBoxItem Content=\"NO\"/>\r\n                            </ComboBox.Items>\r\n                        </ComboBox> \r\n                    </DataTemplate>"))) as
+                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <ComboBox ContextMenu=\"{{DynamicResource CellContextMenu}}\"\r\n                            Text=\"{{Binding Parameter[{EscapeForXaml(parameterName)}].Value}}\" IsEditable=\"False\" IsDropDownOpen=\"True\">\r\n                            <ComboBox.Items>\r\n                               <ComboBoxItem Content=\"YES\"/>\r\n                               <ComboBoxItem Content=\"NO\"/>\r\n                            </ComboBox.Items>\r\n                        </ComboBox> \r\n                    </DataTemplate>"))) as
                     DataTemplate;
             col.CellEditingTemplate = cellTemplate;
 
             var cellTemplate2 = XamlReader.Load(
                     XmlReader.Create(new StringReader(
-                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <TextBlock Text=\"{{Binding Parameter[{parameterName}].Value, Mode=OneWay}}\"/> \r\n                    </DataTemplate>"))) as
+                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <TextBlock Text=\"{{Binding Parameter[{EscapeForXaml(parameterName)}].Value, Mode=OneWay}}\"/> \r\n                    </DataTemplate>"))) as
                 DataTemplate;
             col.CellTemplate = cellTemplate2;
 
@@ -182,6 +186,15 @@ namespace GTUI.UI
             // Setting the style after the column is added has the same effect as setting it
             // before; the style only applies to cells as they are generated.
             col.CellStyle = cellStyle;
+        }
+
+        /// <summary>
+        /// The name with a backslash before each character that ends a part of the binding markup,
+        /// then with the characters of XML as entities.
+        /// </summary>
+        private static string EscapeForXaml(string parameterName)
+        {
+            return SecurityElement.Escape(Regex.Replace(parameterName, @"[\\=,}]", @"\$&"));
         }
 
         private void CreateColumns(string parameterName, bool isBoolParam)
@@ -239,13 +252,13 @@ namespace GTUI.UI
             var cellTemplate =
                 XamlReader.Load(
                     XmlReader.Create(new StringReader(
-                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <ComboBox ItemsSource=\"{{Binding ElementName=DG, Path={itemsSource}}}\" ContextMenu=\"{{DynamicResource CellContextMenu}}\"\r\n                            Text=\"{{Binding Parameter[{parameterName}].Value}}\" IsEditable=\"True\" IsDropDownOpen=\"True\" StaysOpenOnEdit=\"True\">\r\n                            <ComboBox.ItemTemplate>\r\n                                <DataTemplate>{itemTemplate}</DataTemplate>\r\n                            </ComboBox.ItemTemplate>\r\n                        </ComboBox> \r\n                    </DataTemplate>"))) as
+                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <ComboBox ItemsSource=\"{{Binding ElementName=DG, Path={itemsSource}}}\" ContextMenu=\"{{DynamicResource CellContextMenu}}\"\r\n                            Text=\"{{Binding Parameter[{EscapeForXaml(parameterName)}].Value}}\" IsEditable=\"True\" IsDropDownOpen=\"True\" StaysOpenOnEdit=\"True\">\r\n                            <ComboBox.ItemTemplate>\r\n                                <DataTemplate>{itemTemplate}</DataTemplate>\r\n                            </ComboBox.ItemTemplate>\r\n                        </ComboBox> \r\n                    </DataTemplate>"))) as
                     DataTemplate;
             col.CellEditingTemplate = cellTemplate;
 
             var cellTemplate2 = XamlReader.Load(
                     XmlReader.Create(new StringReader(
-                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <TextBlock Text=\"{{Binding Parameter[{parameterName}].Value, Mode=OneWay}}\"/> \r\n                    </DataTemplate>"))) as
+                        $"<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"> \r\n                        <TextBlock Text=\"{{Binding Parameter[{EscapeForXaml(parameterName)}].Value, Mode=OneWay}}\"/> \r\n                    </DataTemplate>"))) as
                 DataTemplate;
             col.CellTemplate = cellTemplate2;
 
@@ -326,9 +339,8 @@ namespace GTUI.UI
         {
             WeakReferenceMessenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true,
                 _csvExportDialog, null, true));
-            // The handlers are added each time the dialog opens. Cancel removes both. The OK path
-            // (ExportAsCsv) removes only the OK handler, so the Cancel handler can collect
-            // duplicates across exports.
+            // The handlers are added each time the dialog opens. Cancel and the OK path
+            // (ExportAsCsv) remove both.
             _csvExportDialog.OK_Button.Click += CsvExport_OK_Button_Click;
             _csvExportDialog.Cancel_Button.Click += CsvExport_Cancel_Button_Click;
         }
@@ -376,9 +388,11 @@ namespace GTUI.UI
             // The two leading template columns have no header, so the row starts with "\t\t". Both
             // occurrences are replaced with the translated file-name and material-name captions.
             var realHeader = header.Replace("__", "_").Replace("\t\t", GTLangUtil.GetTranslation("MatBro_Filename") + "\t" + GTLangUtil.GetTranslation("MatBro_Materialname") + "\t");
-            // Replacing tabs last also turns tabs inside cell values into the separator. Values
-            // containing the separator are not quoted.
-            csvStr = csvStr.Replace(header, realHeader).Replace("\t", separator);
+            // The tabs between the cells become the separator. A value containing the separator or
+            // a quote is put in quotes, with its quotes doubled.
+            csvStr = string.Join("\r\n", csvStr.Replace(header, realHeader).Split(new[] { "\r\n" }, StringSplitOptions.None)
+                .Select(line => string.Join(separator, line.Split('\t')
+                    .Select(v => v.Contains(separator) || v.Contains("\"") ? "\"" + v.Replace("\"", "\"\"") + "\"" : v))));
             return csvStr;
         }
 
@@ -495,9 +509,9 @@ namespace GTUI.UI
                 DataGrid dg = sender as DataGrid;
                 // Selecting a cell starts edit mode at once, so a single click is enough to edit.
                 dg.BeginEdit(e);
-                // This handler is attached on every cell selection and never detached, so
-                // DG_KeyDown can run several times for one key press. The Contains check below
-                // keeps the list free of duplicates.
+                // Removing the handler first keeps it attached once however often cells are
+                // selected.
+                DG.KeyDown -= DG_KeyDown;
                 DG.KeyDown += DG_KeyDown;
             }
         }
@@ -511,6 +525,7 @@ namespace GTUI.UI
                     if (!selectedCellList.Contains(dataGridCellInfo))
                         selectedCellList.Add(dataGridCellInfo);
 
+            DG.KeyUp -= DG_KeyUp;
             DG.KeyUp += DG_KeyUp;
         }
 
@@ -519,8 +534,9 @@ namespace GTUI.UI
             if (selectedCellList.Count > 1)
             {
                 dgcell = DG.CurrentCell;
-                // The multi-edit handler is added on every key release and never removed. After
-                // the first run it finds the list empty and does nothing.
+                // The multi-edit handler stays attached once. After the first run it finds the list
+                // empty and does nothing.
+                DG.CellEditEnding -= DG_MultiCellEditEnding;
                 DG.CellEditEnding += DG_MultiCellEditEnding;
             }
         }
@@ -605,6 +621,7 @@ namespace GTUI.UI
 
             WeakReferenceMessenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false, _csvExportDialog, null, true));
             _csvExportDialog.OK_Button.Click -= CsvExport_OK_Button_Click;
+            _csvExportDialog.Cancel_Button.Click -= CsvExport_Cancel_Button_Click;
         }
 
         private void GetHeaderName(object sender)
@@ -741,7 +758,7 @@ namespace GTUI.UI
 
         private void OBS_parameter_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            for (var i = 0; i < DG.Columns.Count; i++)
+            for (var i = DG.Columns.Count - 1; i >= 0; i--)
                 try
                 {
                     if (!sp.OBS_parameter.Any(x => x.Name == DG.Columns[i]?.Header?.ToString().Replace("__", "_")))

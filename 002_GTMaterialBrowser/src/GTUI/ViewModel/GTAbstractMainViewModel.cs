@@ -94,12 +94,14 @@ namespace GTUI.ViewModel
 		/// <param name="source">Type</param>
 		private static void CopyValues<T>(T target, T source)
 		{
+			var unset = Activator.CreateInstance<T>();
 			foreach (var prop in typeof(T).GetProperties().Where(prop => prop.CanRead && prop.CanWrite))
 			{
 				var value = prop.GetValue(source, null);
-				// Null source values are skipped, so a property left unset in the caller's
-				// settings keeps the default chosen in AskUserAsync.
-				if (value is not null)
+				// Source values that are null or equal to those of new settings are skipped, so a
+				// property left unset in the caller's settings keeps the default chosen in
+				// AskUserAsync.
+				if (value is not null && !value.Equals(prop.GetValue(unset, null)))
 				{
 					prop.SetValue(target, value, null);
 				}
@@ -209,7 +211,18 @@ namespace GTUI.ViewModel
 		/// <param name="obj">GTShowProgressDialogMessage</param>
 		private void ShowProgress(object recipient, GTShowProgressDialogMessage obj)
 		{
-			ShowProgressAsync(recipient, obj).ConfigureAwait(true);
+			// Each message is handled after the one before it has finished, so a dialog that is
+			// still opening is neither opened twice nor missed by its hide message.
+			_progressQueue = ShowProgressAfterAsync(_progressQueue, recipient, obj);
+		}
+
+		/// <summary>
+		/// Shows the progress once the previous message is done, whether it failed or not.
+		/// </summary>
+		private async Task ShowProgressAfterAsync(Task previous, object recipient, GTShowProgressDialogMessage obj)
+		{
+			await previous.ContinueWith(t => { }, TaskContinuationOptions.ExecuteSynchronously).ConfigureAwait(true);
+			await ShowProgressAsync(recipient, obj).ConfigureAwait(true);
 		}
 
 		/// <summary>
@@ -237,21 +250,20 @@ namespace GTUI.ViewModel
 
 				if (_msgWaiting.Count > 0)
 				{
-					// The next queued id takes over; its messages are replayed in arrival order,
-					// so a queued hide message closes it again at once.
+					// The next queued id takes over; its messages are replayed one after another in
+					// arrival order, so a queued hide message closes it again at once.
 					KeyValuePair<GTShowMessageConst, Queue<GTShowProgressDialogMessage>> kvp = _msgWaiting.First();
 					_currentOpenDialog = kvp.Key;
+					_msgWaiting.Remove(kvp.Key);
 
 					while (kvp.Value.Count > 0)
 					{
-						ShowProgress(recipient, kvp.Value.Dequeue());
+						await ShowProgressAsync(recipient, kvp.Value.Dequeue()).ConfigureAwait(true);
 					}
 
-					_msgWaiting.Remove(kvp.Key);
-
-					// After the replay the owner is cleared only when nothing else waits, leaving
-					// a still-open replayed dialog owned by its id otherwise.
-					if (_msgWaiting.Count == 0)
+					// After the replay the owner is cleared only when nothing else waits and no
+					// replayed dialog is open, so a still-open dialog stays owned by its id.
+					if (_msgWaiting.Count == 0 && _pdc == null)
 						_currentOpenDialog = GTShowMessageConst.None;
 				}
 				else
@@ -284,6 +296,7 @@ namespace GTUI.ViewModel
 
 		#endregion ***Private Methods***
 		readonly Dictionary<GTShowMessageConst, Queue<GTShowProgressDialogMessage>> _msgWaiting = new();
+		private Task _progressQueue = Task.CompletedTask;
 		private readonly IDialogCoordinator _dialogCoordinator;
 		private GTShowMessageConst _currentOpenDialog = GTShowMessageConst.None;
 

@@ -547,12 +547,12 @@ namespace GTUI.ViewModel
         }
 
         /// <summary>
-        /// An empty path clears the table. An invalid path only shows a warning and keeps the
-        /// current data.
+        /// An empty or unset path clears the table. An invalid path only shows a warning and keeps
+        /// the current data.
         /// </summary>
         public void Path_Update()
         {
-            if (OrdnerClickCommandText != "")
+            if (!string.IsNullOrEmpty(OrdnerClickCommandText))
             {
                 if (new DirectoryInfo(OrdnerClickCommandText).Exists)
                 {
@@ -787,6 +787,7 @@ namespace GTUI.ViewModel
         {
             WeakReferenceMessenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false, null));
             this.dialog.OK_Button.Click -= this.OK_Button_Click;
+            this.dialog.Cancel_Button.Click -= this.Cancel_Button_Click;
             this.delDialog.OK_Button.Click -= this.Delete_OK_Click;
             this.delDialog.Cancel_Button.Click -= this.Cancel_Button_Click;
 
@@ -1084,7 +1085,8 @@ namespace GTUI.ViewModel
                 enteredName = orgMtlFile.FileName.Substring(0, lio + 1) + enteredName;
             }
 
-            if (File.Exists(Path.Combine(OrdnerClickCommandText, enteredName)))
+            // CopyMaterial writes the name without spaces, so that is the name checked here.
+            if (File.Exists(Path.Combine(OrdnerClickCommandText, enteredName.Replace(" ", ""))))
             {
                 WeakReferenceMessenger.Default.Send(new GTAskUserMessage("MatBro_CopyFile_Error_Title",
                     "MatBro_CopyFile_ExistsAlready", null, new[]
@@ -1445,8 +1447,8 @@ namespace GTUI.ViewModel
 
         /// <summary>
         /// The replacement text is validated like a typed value, but without the unset exception.
-        /// Every file whose value contains the "if" text gets all occurrences of it replaced.
-        /// Values that are null are skipped.
+        /// Every file whose value contains the "if" text gets all occurrences of it replaced. Values
+        /// that are null are skipped, and an empty "if" text replaces nothing.
         /// </summary>
         private void IfThen_OK_Click(object sender, RoutedEventArgs e)
         {
@@ -1457,7 +1459,7 @@ namespace GTUI.ViewModel
             {
                 foreach (GTMtlFile file in this.mtl_files)
                 {
-                    if (file.Parameter.Values.Any(x => x.Name == this.headerName && x.Value != null && x.Value.Contains(
+                    if (this.ifThenDialog.enteredIf.Text != "" && file.Parameter.Values.Any(x => x.Name == this.headerName && x.Value != null && x.Value.Contains(
                         this.ifThenDialog.enteredIf.Text)))
                     {
                         file.Parameter.Values.Where(x => x.Name == this.headerName).ElementAt(0).Value =
@@ -1611,6 +1613,7 @@ namespace GTUI.ViewModel
                 this.dialog.pDescription.Text = "";
                 WeakReferenceMessenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false, null));
                 this.dialog.OK_Button.Click -= this.OK_Button_Click;
+                this.dialog.Cancel_Button.Click -= this.Cancel_Button_Click;
             }
             else
             {
@@ -2099,7 +2102,9 @@ namespace GTUI.ViewModel
             if (this.OrdnerClickCommandText != "")
                 dialog.SelectedPath = this.OrdnerClickCommandText;
 
-            dialog.ShowDialog();
+            // Cancel keeps the loaded files.
+            if (dialog.ShowDialog() != Win.DialogResult.OK)
+                return;
 
             var path = dialog.SelectedPath;
 
@@ -2120,6 +2125,7 @@ namespace GTUI.ViewModel
             this.splitDialog.lbParameter.Visibility = Visibility.Hidden;
             this.splitDialog.plus.Click -= this.Split_Plus_Click;
             this.splitDialog.minus.Click -= this.Split_Minus_Click;
+            this.splitDialog.OK_Button.Click -= this.Split_OK_Click;
             this.splitDialog.Cancel_Button.Click -= this.Split_Cancel_Click;
             this.splitDialog.lbParameter.SelectionChanged -= this.ListBox_SelectionChanged;
         }
@@ -2175,6 +2181,7 @@ namespace GTUI.ViewModel
             this.splitDialog.plus.Click -= this.Split_Plus_Click;
             this.splitDialog.minus.Click -= this.Split_Minus_Click;
             this.splitDialog.OK_Button.Click -= this.Split_OK_Click;
+            this.splitDialog.Cancel_Button.Click -= this.Split_Cancel_Click;
         }
 
         /// <summary>
