@@ -42,9 +42,9 @@ namespace IfxEdit
             new GTupdater();
             Title = IfxTitle;
             // Main-Catalog laden, im direkten Arbeitsverzeichnis suchen
-            var ss = Directory.GetCurrentDirectory() + "\\" + "ifx_catalogs.txt";
-            if (File.Exists(ss))
-                InitWithCatalogfile(ss);
+            var catalogfile = Directory.GetCurrentDirectory() + "\\" + "ifx_catalogs.txt";
+            if (File.Exists(catalogfile))
+                InitWithCatalogfile(catalogfile);
         }
 
         // Main-Catalog mit einer Katalog-datei laden und initialisieren
@@ -64,12 +64,12 @@ namespace IfxEdit
             // Selecting the first entry raises SelectionChanged, which loads that catalog's DAT
             // files.
             ui_lbx_cataloglist.SelectedIndex = 0;
-            ui_btn_opendir_cat.ToolTip = "Open " + MainCatalog.CatalogDir; ;
+            ui_btn_opendir_cat.ToolTip = "Open " + MainCatalog.CatalogDir;
             ui_btn_opendir_dat.ToolTip = "Open " + MainCatalog.DataDir;
         }
 
         // Menu-Item Load Main-Catalog
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void mnu_loadmaincatalog_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             // The filter accepts only files with this exact name.
@@ -160,7 +160,7 @@ namespace IfxEdit
             // The text is emptied before the reload, which then shows the first DAT file again.
             ui_rtx_datfiletext.Document = new FlowDocument();
             // Reloads from the same main-catalog file as the last load.
-            InitWithCatalogfile(MainCatalog.CurrentiIfxMainCatalogFile);
+            InitWithCatalogfile(MainCatalog.CurrentIfxMainCatalogFile);
         }
 
         private void ui_btn_datfile_save_Click(object sender, RoutedEventArgs e)
@@ -191,8 +191,8 @@ namespace IfxEdit
                     return;
                 // The current DAT file is found through the text tab's RichTextBox, whose
                 // DataContext SelectDatFile sets. It stays null until a file has been shown.
-                TabItem taxTab = tabControl.Items[0] as TabItem;
-                RichTextBox rtb = taxTab.Content as RichTextBox;
+                TabItem textTab = tabControl.Items[0] as TabItem;
+                RichTextBox rtb = textTab.Content as RichTextBox;
                 if (rtb.DataContext == null) return;
                 IfxDatFile datFile = rtb.DataContext as IfxDatFile;
                 // je nach Tab das Dokument aufbauen bzw. die Formulardaten ziehen 
@@ -227,8 +227,8 @@ namespace IfxEdit
         // neue Datei zum Katalog
         private void CreateNewDatFile(IfxCatalog icat)
         {
-            IfxDatFileNewWindow iif = new IfxDatFileNewWindow(icat);
-            if (iif.ShowDialog() == true)
+            IfxDatFileNewWindow newwindow = new IfxDatFileNewWindow(icat);
+            if (newwindow.ShowDialog() == true)
             {
             }
             Console.WriteLine("icat.BuildStatusLine()");
@@ -338,13 +338,13 @@ namespace IfxEdit
         }
 
         // Close Programm
-        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        private void mnu_exit_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
 
         // About Dialog
-        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        private void mnu_about_Click(object sender, RoutedEventArgs e)
         {
             AboutWindow aboutWindow = new AboutWindow();
             if (aboutWindow.ShowDialog() == true)
@@ -354,8 +354,8 @@ namespace IfxEdit
 
         private void ui_btn_select_catfile_Click(object sender, RoutedEventArgs e)
         {
-            IfxSelectDatFileDialog testw = new IfxSelectDatFileDialog();
-            if (testw.ShowDialog() == true)
+            IfxSelectDatFileDialog selectdialog = new IfxSelectDatFileDialog();
+            if (selectdialog.ShowDialog() == true)
             {
 
             }

@@ -21,13 +21,13 @@ namespace IfxEdit.Ifx
         public IfxCatalog IfxCatalog { get; set; }
 
         //List to fill combobox with images for smodeltype
-        private ObservableCollection<SubTypeIcon> listsubtyp = new ObservableCollection<SubTypeIcon>();
+        private ObservableCollection<SubTypeIcon> listsubtype = new ObservableCollection<SubTypeIcon>();
         public ObservableCollection<SubTypeIcon> ListSubType
         {
-            get { return listsubtyp; }
+            get { return listsubtype; }
             set
             {
-                listsubtyp = value;
+                listsubtype = value;
                 NotifyPropertyChanged();
             }
         }

@@ -18,7 +18,7 @@ namespace IfxEdit.Ifx
         public ObservableCollection<IfxCatalog> CatalogList { get => cataloglist; set => cataloglist = value; }
 
         private string currentifxmaincatalogfile = "";
-        public string CurrentiIfxMainCatalogFile { get => currentifxmaincatalogfile; set => currentifxmaincatalogfile = value; }
+        public string CurrentIfxMainCatalogFile { get => currentifxmaincatalogfile; set => currentifxmaincatalogfile = value; }
 
         private ObservableCollection<IfxCatalogListView> cataloglistview = new ObservableCollection<IfxCatalogListView>();
         public ObservableCollection<IfxCatalogListView> CatalogListView { get => cataloglistview; set => cataloglistview = value; }
@@ -35,7 +35,7 @@ namespace IfxEdit.Ifx
 
         public void InitMainCatalog(String ifullfilename)
         {
-            CurrentiIfxMainCatalogFile = ifullfilename;
+            CurrentIfxMainCatalogFile = ifullfilename;
             CatalogDir = Path.GetDirectoryName(ifullfilename);
             // The data folder is a sibling of the catalog folder. For a catalog file in
             // "X:\ifx\catalogs", DataDir is "X:\ifx\ifx_fastener_data\". The folder path must
@@ -90,13 +90,12 @@ namespace IfxEdit.Ifx
 
         private IfxCatalog GetCatalogByFullPath(string ifullpath)
         {
-            IfxCatalog ifxcat = null;
             foreach (IfxCatalog ic in CatalogList)
             {
                 // Paths are matched by exact, case-sensitive string comparison.
                 if (ic.FullFileName == ifullpath) return ic;
             }
-            return ifxcat;
+            return null;
         }
     }
 

@@ -95,8 +95,7 @@ namespace IfxEdit.Ifx
                 MessageBox.Show("Select a DatFile.");
                 return false;
             }
-            string ext = filename + ".dat";
-            string ifullname = MainWindow.MainCatalog.DataDir + ext;
+            string ifullname = MainWindow.MainCatalog.DataDir + filename + ".dat";
             if(!File.Exists(ifullname))
             {
                 MessageBox.Show("Missing  DatFile : " + ifullname);

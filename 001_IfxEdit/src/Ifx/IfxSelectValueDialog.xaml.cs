@@ -114,7 +114,7 @@ namespace IfxEdit.Ifx
 
         #region Event handler
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void ui_btn_ok_Click(object sender, RoutedEventArgs e)
         {
             // With nothing selected, the current ResultStringValue is kept. The constructor leaves
             // it empty and never sets it from ioldvalue.
@@ -122,7 +122,7 @@ namespace IfxEdit.Ifx
             DialogResult = true;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ui_btn_cancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
         }

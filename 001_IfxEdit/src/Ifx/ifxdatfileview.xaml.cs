@@ -35,7 +35,7 @@ namespace IfxEdit.Ifx
             DataContext = DatFile;
             Console.WriteLine("TypeLine::: " + DatFile.Dat_TypeLine);
             ui_rtx_header.Document = idatfile.DocumentHead;
-            SetVisibillity();
+            SetVisibility();
             Console.WriteLine("TypeLine::: " + DatFile.Dat_TypeLine);
         }
 
@@ -43,7 +43,7 @@ namespace IfxEdit.Ifx
         /// Insert and pin files have no CBSCR or CBNUT value, so those rows are hidden. Other model
         /// types show all rows.
         /// </summary>
-        private void SetVisibillity()
+        private void SetVisibility()
         {
             IfxModelType idatmodeltype = DatFile.DatFileGroup.ModelType;
             switch (idatmodeltype)
