@@ -22,16 +22,16 @@ namespace GTUI.UI
             InitializeComponent();
             // Both states are read from the saved configuration so the check marks match the
             // settings already in effect when the menu opens.
-            SetLangStates(GTGlobals.Config.Get("lang"));
-            SetThemeStates(GTGlobals.Config.Get("theme"));
+            SetLangStates(GTGlobals.Config.Get(GTAppConsts.LangConfigKey));
+            SetThemeStates(GTGlobals.Config.Get(GTAppConsts.ThemeConfigKey));
         }
 
         /// <summary>
-        /// The AddPresetButton_Click.
+        /// The Settings_Click.
         /// </summary>
         /// <param name="sender">The sender<see cref="object"/>.</param>
         /// <param name="e">The e<see cref="RoutedEventArgs"/>.</param>
-        private void AddPresetButton_Click(object sender, RoutedEventArgs e)
+        private void Settings_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -151,12 +151,12 @@ namespace GTUI.UI
             // missing value falls back to DarkTheme.
             switch (value)
             {
-                case "BlueTheme":
+                case GTAppConsts.BlueTheme:
                     LightTheme.IsChecked = false;
                     DarkTheme.IsChecked = false;
                     BlueTheme.IsChecked = true;
                     break;
-                case "LightTheme":
+                case GTAppConsts.LightTheme:
                     BlueTheme.IsChecked = false;
                     DarkTheme.IsChecked = false;
                     LightTheme.IsChecked = true;

@@ -460,20 +460,20 @@ namespace GTUI.UI
                         }
                         else
                         {
-                            var comboBox = e.EditingElement as ContentPresenter;
+                            var presenter = e.EditingElement as ContentPresenter;
 
-                            if (comboBox != null)
+                            if (presenter != null)
                             {
-                                var selectedComboxItem =
-                                    VisualTreeHelper.GetChild(comboBox, 0) as ComboBox;
-                                if (selectedComboxItem == null)
+                                var comboBox =
+                                    VisualTreeHelper.GetChild(presenter, 0) as ComboBox;
+                                if (comboBox == null)
                                     return;
                                 // SelectedItem as string is null unless the items are strings, as
                                 // in the bend table. The other lists then pass null here.
-                                sp.SelectType(mtlfile, columnheader, selectedComboxItem.SelectedItem as string);
-                                success = sp.CheckValue(mtlfile, columnheader, selectedComboxItem.SelectedItem as string);
+                                sp.SelectType(mtlfile, columnheader, comboBox.SelectedItem as string);
+                                success = sp.CheckValue(mtlfile, columnheader, comboBox.SelectedItem as string);
 
-                                if (mtlfile.Parameter.Values.Any(x => x.Name == columnheader && x.Value == null) && selectedComboxItem.SelectedItem != null && selectedComboxItem.SelectedItem as string != "")
+                                if (mtlfile.Parameter.Values.Any(x => x.Name == columnheader && x.Value == null) && comboBox.SelectedItem != null && comboBox.SelectedItem as string != "")
                                     mtlfile.Parameter.Values.Where(x => x.Name == columnheader && x.Value == null)
                                         .ElementAt(0).Unset = "White";
                             }
@@ -503,8 +503,7 @@ namespace GTUI.UI
         private void DG_Focus(object sender, RoutedEventArgs e)
         {
             Type originalSourceType = e.OriginalSource.GetType();
-            bool test1 = originalSourceType == typeof(DataGridCell);
-            if (test1)
+            if (originalSourceType == typeof(DataGridCell))
             {
                 DataGrid dg = sender as DataGrid;
                 // Selecting a cell starts edit mode at once, so a single click is enough to edit.
@@ -567,17 +566,17 @@ namespace GTUI.UI
 
                     if (textbox == null)
                     {
-                        var comboBox = e.EditingElement as ContentPresenter;
+                        var presenter = e.EditingElement as ContentPresenter;
+
+                        if (presenter == null)
+                            return;
+                        var comboBox =
+                            VisualTreeHelper.GetChild(presenter, 0) as ComboBox;
 
                         if (comboBox == null)
                             return;
-                        var selectedComboxItem =
-                            VisualTreeHelper.GetChild(comboBox, 0) as ComboBox;
 
-                        if (selectedComboxItem == null)
-                            return;
-
-                        text = selectedComboxItem.Text;
+                        text = comboBox.Text;
                     }
                     else
                     {

@@ -194,12 +194,12 @@ namespace GTUI.ViewModel
 			{
 				// Unknown names fall through to the blue theme, so OnTheme always switches to some
 				// theme.
-				case "BlueTheme":
+				case GTAppConsts.BlueTheme:
 				default:
 					return GTThemeSwitcher.BlueTheme();
-				case "LightTheme":
+				case GTAppConsts.LightTheme:
 					return GTThemeSwitcher.LightTheme();
-				case "DarkTheme":
+				case GTAppConsts.DarkTheme:
 					return GTThemeSwitcher.DarkTheme();
 			}
 		}
@@ -286,9 +286,7 @@ namespace GTUI.ViewModel
 		/// <returns></returns>
 		private async Task ShowProgressCoordinatorAsync(GTShowProgressDialogMessage obj, bool closeable = false, MetroDialogSettings settings = null)
 		{
-			var pdc = await _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings).ConfigureAwait(true);
-
-			_pdc = pdc;
+			_pdc = await _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings).ConfigureAwait(true);
 			// A new dialog starts indeterminate until a later message for the same id supplies a
 			// value other than -1.
 			_pdc.SetIndeterminate();
@@ -327,9 +325,9 @@ namespace GTUI.ViewModel
 			// All three entries point to the same handler, which picks the theme by the name it is
 			// given.
 			Themes = new Dictionary<string, Func<string, bool>> {
-				{ "BlueTheme", OnTheme },
-				{ "LightTheme", OnTheme },
-				{ "DarkTheme", OnTheme }
+				{ GTAppConsts.BlueTheme, OnTheme },
+				{ GTAppConsts.LightTheme, OnTheme },
+				{ GTAppConsts.DarkTheme, OnTheme }
 			};
 
 			Lang = new Dictionary<string, string>();
@@ -426,12 +424,12 @@ namespace GTUI.ViewModel
 		{
 			// A null uri returns null; otherwise the first menu item whose destination equals the
 			// uri, or null if there is none.
-			return uri == null ? (object)null : Menu.FirstOrDefault(m => m.NavigationDestination.Equals(uri));
+			return uri == null ? null : Menu.FirstOrDefault(m => m.NavigationDestination.Equals(uri));
 		}
 
 		public object GetOptionsItem(object uri)
 		{
-			return uri == null ? (object)null : OptionsMenu.FirstOrDefault(m => m.NavigationDestination.Equals(uri));
+			return uri == null ? null : OptionsMenu.FirstOrDefault(m => m.NavigationDestination.Equals(uri));
 		}
 
 	}

@@ -47,7 +47,7 @@ namespace GTUI.ViewModel
 		/// <summary>
 		/// Initializes a new instance of the <see cref="GTMainViewModel"/> class.
 		/// </summary>
-		public GTMainViewModel(MahApps.Metro.Controls.Dialogs.IDialogCoordinator dialogCoordinator) : base(dialogCoordinator)
+		public GTMainViewModel(IDialogCoordinator dialogCoordinator) : base(dialogCoordinator)
 		{
 			// Text and Tooltip hold resource keys rather than display text; the navigation uri is
 			// what GetItem matches on.
@@ -68,26 +68,24 @@ namespace GTUI.ViewModel
 
 			// Options entries run commands instead of navigating, so they have no navigation
 			// destination.
-			var cmd4 = new GTDelegateCommand(OnOpenHelp);
 			OptionsMenu.Add(new GTMenuItem
 			{
 				Icon = new PackIconMaterial { Kind = PackIconMaterialKind.HelpCircle },
 				Text = "Menu_OpenHelp",
 				Tooltip = "Menu_OpenHelp_Tooltip",
-				Command = cmd4
+				Command = new GTDelegateCommand(OnOpenHelp)
 			});
 
-			var cmd8 = new GTDelegateCommand(OnOpenSupport);
 			OptionsMenu.Add(new GTMenuItem
 			{
 				Icon = new PackIconMaterial { Kind = PackIconMaterialKind.Lifebuoy },
 				Text = "Menu_OpenSupport",
 				Tooltip = "Menu_OpenSupport_Tooltip",
-				Command = cmd8
+				Command = new GTDelegateCommand(OnOpenSupport)
 			});
 
 			// The title ends with the version of the assembly that contains this view model.
-			WindowTitle = $"{@"GENIUS TOOLS Material Browser"} {typeof(GTMainViewModel).Assembly.GetName().Version}";
+			WindowTitle = $"{GTAppConsts.AppTitle} {typeof(GTMainViewModel).Assembly.GetName().Version}";
 		}
 
 		#endregion ***Constructors***

@@ -1629,11 +1629,11 @@ namespace GTUI.ViewModel
         /// first so a re-read never doubles the references. Each "{...}" block (innermost brace
         /// pair, non-greedy) becomes one GTParameter.
         /// </summary>
-        private void ReadFile(string t, GTMtlFile f)
+        private void ReadFile(string filePath, GTMtlFile f)
         {
             f.MaterialReferences.Clear();
 
-            using (var stream = new StreamReader(t, Encoding.Default))
+            using (var stream = new StreamReader(filePath, Encoding.Default))
             {
                 var regex = new Regex(@"(?<={)[^{]*?(?=})",
                     RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
