@@ -126,12 +126,12 @@ namespace IfxEdit
             if (idatfile.Document == null)
                 idatfile.ReadDatFile();
             // falls DatFileView für datei noch nicht da, erstellen
-            if (idatfile.IDatFileView == null)
-                idatfile.IDatFileView = new IfxDatFileView(idatfile);
+            if (idatfile.DatFileView == null)
+                idatfile.DatFileView = new IfxDatFileView(idatfile);
             // Dokument und Datfileview des Tabs setzen
             ui_rtx_datfiletext.DataContext = idatfile;
             ui_rtx_datfiletext.Document = idatfile.Document;
-            ui_tab_datform.Content = idatfile.IDatFileView;
+            ui_tab_datform.Content = idatfile.DatFileView;
         }
 
         // Listbox-Ereignise

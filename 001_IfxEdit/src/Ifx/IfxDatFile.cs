@@ -34,8 +34,8 @@ namespace IfxEdit.Ifx
         private string dat_typeline = "";
         public string Dat_TypeLine { get => dat_typeline; set => dat_typeline = value; }
 
-        private IfxDatFileView idatfileview = null;
-        public IfxDatFileView IDatFileView { get => idatfileview; set => idatfileview = value; }
+        private IfxDatFileView datfileview = null;
+        public IfxDatFileView DatFileView { get => datfileview; set => datfileview = value; }
 
         private FlowDocument document = null;
         public FlowDocument Document { get => document; set => document = value; }

@@ -4,9 +4,9 @@ using System.Runtime.CompilerServices;
 namespace GTUI.ViewModel
 {
     /// <summary>
-    /// Defines the <see cref="GTAbstractStatusBarModelView" />.
+    /// Defines the <see cref="GTAbstractStatusBarViewModel" />.
     /// </summary>
-    public abstract class GTAbstractStatusBarModelView : GTBindableBase
+    public abstract class GTAbstractStatusBarViewModel : GTBindableBase
     {
         /// <summary>
         /// Defines the _infoMessage.
@@ -37,9 +37,9 @@ namespace GTUI.ViewModel
         public override string this[string columnName] => null;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="GTAbstractStatusBarModelView"/> class.
+        /// Initializes a new instance of the <see cref="GTAbstractStatusBarViewModel"/> class.
         /// </summary>
-        protected GTAbstractStatusBarModelView()
+        protected GTAbstractStatusBarViewModel()
         {
         }
 
@@ -52,7 +52,7 @@ namespace GTUI.ViewModel
     /// <summary>
     /// Defines the <see cref="GTStatusBarViewModel" />.
     /// </summary>
-    public class GTStatusBarViewModel : GTAbstractStatusBarModelView
+    public class GTStatusBarViewModel : GTAbstractStatusBarViewModel
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="GTStatusBarViewModel"/> class.
